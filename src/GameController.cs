@@ -57,7 +57,7 @@ public class GameController : MonoBehaviour {
 
     void Update() {
         // The tap counts when the touch ends, not when it begins.
-        if (isFirstGame == true && gameState == GameState.BeforeStart) {
+        if (isFirstGame == true && gameState == GameState.PreGame) {
             if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended) {
                 TappedToStart();
                 GetComponent<AudioSource>().Play();
@@ -78,6 +78,7 @@ public class GameController : MonoBehaviour {
         // Cleared after the tutorial check so the tutorial shows in the first game only.
         isFirstGame = false;
         logoAnimator.SetTrigger("logo_run");
+        Invoke("PlayHornSound", UnityEngine.Random.Range(5f, 15f));
     }
 
     private void SetInGamePanelEnabled() {

@@ -319,6 +319,7 @@ public class Player : MonoBehaviour
         if (GameController.gameState == GameState.InGame)
         {
             HandleTouchInput();
+            HandleKeyboardInput();
         }
 
     }

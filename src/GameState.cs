@@ -1,0 +1,7 @@
+public enum GameState
+{
+	PreGame,
+	InGame,
+	Pause,
+	GameOver,
+}
