@@ -101,7 +101,7 @@ public static class Scenes
 
 		carPrefabs = new Car[] {
 			CarPrefab("car3", "Sedan", 0, 4.5f, 3),
-			CarPrefab("car1", "Rocket", 500, 4.5f, 1),
+			CarPrefab("car1", "Rocket", 500, 4.5f, 2),
 			CarPrefab("car2", "Bus", 300, 9f, 2),
 			CarPrefab("car4", "Magnet", 1000, 4.5f, 1),
 		};

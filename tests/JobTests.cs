@@ -254,6 +254,7 @@ public class JobTests
 		Game.Run("send Canvas OnLeaderboardButtonClicked", "send Canvas OnAchievementButtonClicked");
 		Assert.True(Game.Logged("CgkIgIbFzrIdEAIQAQ 7"));
 		Assert.True(Game.Logged("CgkIgIbFzrIdEAIQCQ 100%"));
+		Assert.Equal(1, PlayerPrefs.GetInt("ach_CgkIgIbFzrIdEAIQCQ"));
 		Assert.True(Game.Logged("CgkIgIbFzrIdEAIQBA 100%"));
 	}
 
@@ -286,12 +287,13 @@ public class JobTests
 		Assert.Equal((int)CarStatus.Unlocked, PlayerPrefs.GetInt("car1_status"));
 		Game.Run("drag -120", "wait 0.5");
 		Assert.Equal("Sedan(Clone)", Game.Text("CarName"));
-		Game.Run("send Garage ChangeCarColor", "drag 120", "wait 0.5");
+		Game.Run("drag 120", "wait 0.5", "send Garage ChangeCarColor");
 		Assert.Equal("Rocket(Clone)", Game.Text("CarName"));
 		Game.Run("send Garage StartGame", "wait 0.6");
 		Assert.Equal("Main", Host.sceneName);
-		Assert.Equal(1, PlayerPrefs.GetInt("car3_variant"));
-		Assert.Equal("car1", Player.GetInstance().GetComponent<Car>().ID);
+		Car car = Player.GetInstance().GetComponent<Car>();
+		Assert.Equal("car1", car.ID);
+		Assert.Equal("Rocket colour 1", car.mainMeshFilter.GetComponent<Renderer>().material.name);
 	}
 
 	[Fact]
