@@ -71,10 +71,31 @@ public static class Commands
 		Touch(TouchPhase.Ended, centre + Vector2.right * dx);
 	}
 
-	/// <summary>The screen as text: the scene, then each active text and image.</summary>
+	/// <summary>The screen as text: the scene, the player's car and the road ahead of it where
+	/// there is one, then each active text and image.</summary>
 	static void Show()
 	{
 		Host.Print("[" + Host.sceneName + "]");
+		Player player = UnityEngine.Object.FindObjectOfType<Player>();
+		if (player != null)
+		{
+			Car car = player.GetComponent<Car>();
+			Host.Print("  car " + car.ID + " at " + player.transform.position + ", speed " + player.speed.ToString("0.0") + ", " + GameController.gameState
+				+ ", " + WeatherSystem.GetInstance().currentWeather + (car.carEffects.frontLights.activeSelf ? ", lights on" : ""));
+			string road = "";
+			foreach (GameObject go in Host.objects.ToArray())
+			{
+				float ahead = go.transform.position.z - player.transform.position.z;
+				if (go.activeInHierarchy && go.name.EndsWith("(Clone)") && go != player.gameObject && ahead > -5 && ahead < 80 && Math.Abs(go.transform.position.x) < 20)
+				{
+					Car other = go.GetComponent<Car>();
+					NonPlayer traffic = go.GetComponent<NonPlayer>();
+					road += " " + go.name.Replace("(Clone)", "") + " x " + go.transform.position.x.ToString("0.0") + " +" + ahead.ToString("0")
+						+ (other != null && other.speed == 0 ? " stopped" : "") + (traffic != null && traffic.shouldPlaySirenSound ? " siren" : "") + ";";
+				}
+			}
+			Host.Print("  road:" + road);
+		}
 		foreach (GameObject go in Host.objects.ToArray())
 		{
 			if (!go.activeInHierarchy)
