@@ -64,9 +64,7 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public int playCount;
-
-		public void Play() { playCount++; }
+		public void Play() { }
 	}
 
 	public enum LightShadows { None, Hard, Soft }

@@ -93,7 +93,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Host.Print(message + ""); }
-		public static void LogError(object message) { Host.Print("Error: " + message); }
 	}
 
 	public static class Resources
