@@ -90,7 +90,7 @@ public static class Commands
 				{
 					Car other = go.GetComponent<Car>();
 					NonPlayer traffic = go.GetComponent<NonPlayer>();
-					road += " " + go.name.Replace("(Clone)", "") + " x " + go.transform.position.x.ToString("0.0") + " " + ahead.ToString("+0;-0")
+					road += " " + go.name.Replace("(Clone)", "") + " x " + go.transform.position.x.ToString("0.0") + " " + ahead.ToString("+0;-0;0")
 						+ (other != null && other.speed == 0 ? " stopped" : "") + (traffic != null && traffic.shouldPlaySirenSound ? " siren" : "") + ";";
 				}
 			}

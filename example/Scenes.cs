@@ -180,8 +180,8 @@ public static class Scenes
 		pickup.minCount = minCount;
 		pickup.maxCount = maxCount;
 		pickup.level = level;
-		pickup.forwardLaneProbability = 0.05f;
-		pickup.backwardLaneProbability = 0.03f;
+		pickup.forwardLaneProbability = 0.1f;
+		pickup.backwardLaneProbability = 0.05f;
 		pickup.forwardPreSpacing = 5;
 		pickup.backwardPostSpacing = 5;
 		return Fill(pickup);
