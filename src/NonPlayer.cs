@@ -203,10 +203,6 @@ public class NonPlayer : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        if (other.GetComponent<Pickup>())
-        {
-            other.GetComponent<Pickup>().OnPickedByNonPlayer();
-        }
         if (other.tag == "Missile")
         {
             // isHit lets a missile burn only the first car its trigger enters.

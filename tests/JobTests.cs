@@ -103,21 +103,45 @@ public class JobTests
 	}
 
 	[Fact]
-	public void PickupsRewardThePlayerAndTrafficTakesThem()
+	public void PickupsStayUntilThePlayerReachesThemAndRewardHim()
 	{
-		Player player = Game.Play();
+		Player player = Game.Play(0);
 		TelvenoCarSpawner spawner = TelvenoCarSpawner.GetInstance();
-		// Onto the shoulder, where no traffic drives.
-		Game.Run("key RightArrow", "wait 0.1", "key RightArrow", "wait 1.5");
+		// The spawner's own pickups, passed in one lane: none goes before the player reaches it.
+		var lastZ = new System.Collections.Generic.Dictionary<Pickup, float>();
+		bool taken = false;
+		Game.Until(() =>
+		{
+			foreach (Pickup pickup in new System.Collections.Generic.List<Pickup>(lastZ.Keys))
+			{
+				if (pickup == null)
+				{
+					Assert.True(lastZ[pickup] < player.transform.position.z + 2);
+					lastZ.Remove(pickup);
+				}
+			}
+			foreach (Pickup pickup in Game.All<Pickup>())
+			{
+				lastZ[pickup] = pickup.transform.position.z;
+				taken |= pickup.isPicked;
+			}
+			return false;
+		}, 40);
+		Assert.True(taken);
+
+		// Onto the shoulder, where no traffic drives, once that speed-up is over.
+		player.fuel = 1;
+		Game.Run("key RightArrow", "wait 0.1", "key RightArrow", "wait 3");
+		int coin = player.coin;
 		Game.Ahead(spawner.coinPrefab, 6);
 		Game.Run("wait 1");
-		Assert.Equal(1, player.coin);
-		Assert.Equal("1", GUIController.GetInstance().coin.text);
+		Assert.Equal(coin + 1, player.coin);
+		Assert.Equal(coin + 1 + "", GUIController.GetInstance().coin.text);
 		Game.Ahead(spawner.pickupPrefabs[4], 6);
 		Game.Run("wait 1");
 		Game.Ahead(spawner.pickupPrefabs[1], 6);
 		Game.Run("wait 1");
-		Assert.Equal(11, player.coin);
+		Assert.Equal(coin + 11, player.coin);
 		player.fuel = 0.5f;
 		Game.Ahead(spawner.fuelPrefab, 6);
 		Game.Run("wait 1");
@@ -128,12 +152,6 @@ public class JobTests
 		Game.Ahead(spawner.pickupPrefabs[3], 6);
 		Game.Run("wait 4");
 		Assert.True(player.speed > 21);
-
-		NonPlayer car = Game.All<NonPlayer>().Find(c => c.transform.position.x < 0 && c.transform.position.z > player.transform.position.z + 30);
-		Pickup taken = Game.Ahead(spawner.coinPrefab, car.transform.position.z - player.transform.position.z - 4, car.transform.position.x - player.transform.position.x);
-		Game.Run("wait 1");
-		Assert.True(taken == null);
-		Assert.Equal(11, player.coin);
 	}
 
 	[Fact]
