@@ -135,7 +135,7 @@ public class GUIController : MonoBehaviour {
 
 
         // enable fuel ad
-        if(fuelBarCount < 2 && !watchedFuelAd && Advertisement.IsReady() && busScript.score > 100) {
+        else if(fuelBarCount < 2 && !watchedFuelAd && Advertisement.IsReady() && busScript.score > 100) {
             fuelAdButton.gameObject.SetActive(true);
         }
         

@@ -246,7 +246,7 @@ public class NewGarage : MonoBehaviour
         // 2, offset is 6 and the slots become -6, -3, 0, 3 and so on.
         for (int i = 0; i < cars.Length; i++)
         {
-            cars[i].transform.Translate(offset, 0, 0);
+            cars[i].transform.Translate(-offset, 0, 0);
             originalPositions[i].x -= offset;
         }
     }

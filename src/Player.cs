@@ -701,7 +701,7 @@ public class Player : MonoBehaviour
             {
 
                 beginTouchPosition = Input.GetTouch(touchPhase).position;
-                touchBeginTime = Time.realtimeSinceStartup;
+                touchBeginTime = Time.time;
                 canMove = true;
 
             }
@@ -762,10 +762,9 @@ public class Player : MonoBehaviour
 
                 canMove = false;
 
-                // Start time comes from realtimeSinceStartup but is compared to Time.time; only a
-                // difference under 0.01 counts as a tap.
+                // Only a touch shorter than 0.2 s counts as a tap.
                 float touchDuration = Time.time - touchBeginTime;
-                if (touchDuration >= 0.01f)
+                if (touchDuration >= 0.2f)
                 {
                     return;
                 }

@@ -424,7 +424,7 @@ public class TelvenoCarSpawner : CarSpawner
 
 		backwardLast = SpawnCar(carPrefab, generateLane, carZ, speed, isEmergency);
 
-		Pickup selectedPickupPrefab = GetRandomPickupPrefab(true);
+		Pickup selectedPickupPrefab = GetRandomPickupPrefab(false);
 		if (selectedPickupPrefab)
 		{
 			float t = (carZ - playerTransform.position.z - 45) / (playerSpeed + speed);
@@ -475,8 +475,7 @@ public class TelvenoCarSpawner : CarSpawner
 		bool fuelGenerateCondition;
 		if (forward)
 		{
-			// Fuel takes precedence; the backward interval is used only when forward is false, and
-			// both callers pass true.
+			// Fuel takes precedence over the other pickups.
 			fuelGenerateCondition = (generatedCarCount % fuelSpawnPerCarForwardLane == 0 && generatedCarCount > 2);
 		}
 		else

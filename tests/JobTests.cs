@@ -89,7 +89,7 @@ public class JobTests
 	[Fact]
 	public void TrafficRunsInTwoStreamsIsRemovedBehindAndScores()
 	{
-		Player player = Game.Play();
+		Player player = Game.Play(6);
 		Game.Run("wait 30");
 		var cars = Game.All<NonPlayer>();
 		Assert.Contains(cars, c => c.transform.position.x < 0 && c.GetComponent<Rigidbody>().velocity.z < 0);
@@ -106,8 +106,9 @@ public class JobTests
 	public void PickupsStayUntilThePlayerReachesThemAndRewardHim()
 	{
 		Player player = Game.Play(0);
+		Game.Run("key LeftArrow");
 		TelvenoCarSpawner spawner = TelvenoCarSpawner.GetInstance();
-		// The spawner's own pickups, passed in one lane: none goes before the player reaches it.
+		// The spawner's own pickups, passed in lane x -1.5: none goes before the player reaches it.
 		var lastZ = new System.Collections.Generic.Dictionary<Pickup, float>();
 		bool taken = false;
 		Game.Until(() =>
@@ -129,9 +130,9 @@ public class JobTests
 		}, 40);
 		Assert.True(taken);
 
-		// Onto the shoulder, where no traffic drives, once that speed-up is over.
+		// Onto the shoulder, where no traffic drives, once that double is over.
 		player.fuel = 1;
-		Game.Run("key RightArrow", "wait 0.1", "key RightArrow", "wait 3");
+		Game.Run("wait 3", "key RightArrow", "wait 0.1", "key RightArrow", "wait 0.1", "key RightArrow", "wait 14");
 		int coin = player.coin;
 		Game.Ahead(spawner.coinPrefab, 6);
 		Game.Run("wait 1");
@@ -227,6 +228,12 @@ public class JobTests
 	{
 		Player player = Game.Play();
 		player.fuel = 0.1f;
+		player.score = 101;
+		GameObject fuelAdButton = GUIController.GetInstance().fuelAdButton.gameObject;
+		Game.Run("send Canvas PauseButtonClicked");
+		Assert.False(fuelAdButton.activeSelf);
+		Game.Run("send Canvas PauseButtonClicked", "wait 3.1");
+		Assert.True(fuelAdButton.activeSelf);
 		Game.Run("send Canvas ShowFuelAd");
 		Assert.Equal(GameState.Pause, GameController.gameState);
 		Game.Run("wait 3.1");
@@ -357,6 +364,8 @@ public class JobTests
 		Game.Run("wait 1");
 		Assert.Equal(explosion.velocity.z, explosion.transform.position.z - start.z, 0);
 		Assert.True(missile == null);
+		Game.Run("tap");
+		Assert.NotNull(Game.Find<Missile>());
 	}
 
 	[Fact]

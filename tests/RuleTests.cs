@@ -177,7 +177,7 @@ public class RuleTests
 	[Fact]
 	public void SirenVolumeFollowsTheDistanceToThePlayer()
 	{
-		Player player = Game.Play();
+		Player player = Game.Play(6);
 		NonPlayer siren = null;
 		Assert.True(Game.Until(() => (siren = Game.All<NonPlayer>().Find(c => c.shouldPlaySirenSound)) != null, 40));
 		AudioSource source = siren.GetComponent<Car>().sirenSource;
