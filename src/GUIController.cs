@@ -153,7 +153,7 @@ public class GUIController : MonoBehaviour {
         fuel.GetComponent<Animator>().SetBool("isFuelCritical", fuelBarCount < 2 && fuelBarCount > 0 && GameController.gameState == GameState.InGame);
 
         // Each bar is a tenth of the fill; 3 bars give 0.3.
-        fuelBars.fillAmount = (float)(fuelBarCount / 10.0f);
+        fuelBars.fillAmount = fuelBarCount / 10.0f;
  
         prevFuelBarCount = fuelBarCount;
 

@@ -96,7 +96,7 @@ public class GameController : MonoBehaviour {
             PlayerPrefs.SetInt("best", busScore);
             best = busScore;
 
-            Social.ReportScore((long)best, "CgkIgIbFzrIdEAIQAQ", null);
+            Social.ReportScore(best, "CgkIgIbFzrIdEAIQAQ", null);
         }
     }
 

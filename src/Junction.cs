@@ -27,7 +27,7 @@ public class Junction : MonoBehaviour
 			Vector3 spawnZ = carSpots[i].position - Random.Range(0, 10) * carSpots[i].forward * 0.1f;
 			for (int j = 0; j < randCarCount; ++j)
 			{
-				Car clone = Instantiate(carPrefabs[Random.Range(0, carPrefabs.Count)], spawnZ, carSpots[i].rotation) as Car;
+				Car clone = Instantiate(carPrefabs[Random.Range(0, carPrefabs.Count)], spawnZ, carSpots[i].rotation);
 				// The next car goes behind this one with a 2-unit gap.
 				spawnZ -= (clone.length + 2) * carSpots[i].forward;
 				clone.GetComponent<CarEffects>().TurnOnBackLights();

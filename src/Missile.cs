@@ -26,7 +26,7 @@ public class Missile : MonoBehaviour
 		// Expects the collider to have a parent; the explosion inherits 75% of the car's velocity.
 		if (!isHit && other.transform.parent.tag == "Car")
 		{
-			GameObject clone = Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation) as GameObject;
+			GameObject clone = Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
 			clone.GetComponent<Explosion>().velocity = other.transform.parent.GetComponent<Rigidbody>().velocity * 0.75f;
 			Destroy(clone, 10);
 			Destroy(GetComponent<ParticleSystem>());

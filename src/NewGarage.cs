@@ -56,7 +56,7 @@ public class NewGarage : MonoBehaviour
     {
         if (!instance)
         {
-            instance = FindObjectOfType(typeof(NewGarage)) as NewGarage;
+            instance = FindObjectOfType<NewGarage>();
         }
 
         return instance;
@@ -196,7 +196,7 @@ public class NewGarage : MonoBehaviour
         {
             // Cars are laid out 3 units apart along x, so car i starts at x = 3 * i before the
             // carousel is shifted to centre the saved selection.
-            GameObject carClone = Instantiate(carPrefabs[i].gameObject, Vector3.right * 3 * i, Quaternion.identity) as GameObject;
+            GameObject carClone = Instantiate(carPrefabs[i].gameObject, Vector3.right * 3 * i, Quaternion.identity);
             cars[i] = carClone.GetComponent<Car>();
 
             if (cars[i].status == CarStatus.Hidden)
@@ -223,7 +223,7 @@ public class NewGarage : MonoBehaviour
                 offset = cars[i].transform.position.x;
             }
 
-            int variant = PlayerPrefs.GetInt(cars[i].GetComponent<Car>().ID + "_variant", 0);
+            int variant = PlayerPrefs.GetInt(cars[i].ID + "_variant", 0);
             cars[i].SetVariantIndex(variant);
 
             originalPositions[i] = cars[i].transform.position;

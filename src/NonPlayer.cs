@@ -156,7 +156,7 @@ public class NonPlayer : MonoBehaviour
         // destroyed.
         if (myTransform.position.z < playerTransform.position.z - 25)
         {
-            TelvenoCarSpawner.GetInstance().UnregisterRoadEntity(GetComponent<Car>());
+            TelvenoCarSpawner.GetInstance().UnregisterRoadEntity(myCar);
             Destroy(gameObject, 0);
         }
     }

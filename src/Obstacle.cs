@@ -23,7 +23,7 @@ public class Obstacle : MonoBehaviour, IRoadEntity
         // are 25 units behind the player.
         if (myTransform.position.z < playerTransform.position.z - 25)
         {
-            TelvenoCarSpawner.GetInstance().UnregisterRoadEntity(GetComponent<Obstacle>());            
+            TelvenoCarSpawner.GetInstance().UnregisterRoadEntity(this);            
             Destroy(gameObject, 0);
         }    
     }

@@ -92,7 +92,7 @@ public class Pickup : MonoBehaviour
 
         if(effectPrefab)
         {
-            GameObject effect = Instantiate(effectPrefab, transform.position + Vector3.up * 2 , effectPrefab.transform.rotation) as GameObject;
+            GameObject effect = Instantiate(effectPrefab, transform.position + Vector3.up * 2 , effectPrefab.transform.rotation);
             Destroy(effect, 0.5f);
         }
 

@@ -202,7 +202,7 @@ public class Player : MonoBehaviour
             for (int i = 0; i < 1; i++)
             {
 
-                stars[i] = Instantiate(starsPrefab[i], pos, Quaternion.identity) as GameObject;
+                stars[i] = Instantiate(starsPrefab[i], pos, Quaternion.identity);
                 stars[i].transform.parent = transform;
                 starsRotationSpeed = stars[i].GetComponent<Stars>().rotationSpeed;
                 stars[i].SetActive(false);

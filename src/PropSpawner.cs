@@ -45,7 +45,7 @@ public class PropSpawner : MonoBehaviour
 
 			GameObject propPrefab = propPrefabs [Random.Range (0, propPrefabs.Length)];
 
-			GameObject prop = Instantiate (propPrefab, positions [i], rotation) as GameObject;
+			GameObject prop = Instantiate (propPrefab, positions [i], rotation);
 
 			prop.transform.parent = transform;
 		}

@@ -164,7 +164,7 @@ public class TelvenoCarSpawner : CarSpawner
 			sameLaneProbability = 0.20f;
 			coinPrefab.forwardLaneProbability = 0.12f;
 			coinPrefab.backwardLaneProbability = 0.06f;
-			coinPrefab.spawnOnMultipleLanes = (level == 0) ? false : true;
+			coinPrefab.spawnOnMultipleLanes = level != 0;
 		}
 		else if (trafficTheme == TrafficTheme.Normal)
 		{
@@ -213,7 +213,7 @@ public class TelvenoCarSpawner : CarSpawner
 		{
 			var pickup = pickups.Dequeue().gameObject;
 			var pos = pickupPositions.Dequeue();
-			GameObject clone = Instantiate(pickup, pos, Quaternion.identity) as GameObject;
+			GameObject clone = Instantiate(pickup, pos, Quaternion.identity);
 		}
 	}
 
