@@ -385,9 +385,8 @@ public class GUIController : MonoBehaviour {
         DateTime dtNow = System.DateTime.Now;
         // With no saved gift time, MinValue is used, so the first check always finds the gift
         // available.
-        long temp = Convert.ToInt64(PlayerPrefs.GetString("lastGiftTime", DateTime.MinValue.ToBinary().ToString()));
-        DateTime dt = DateTime.FromBinary(temp);
-        timeSpanDifference = dtNow.Subtract(dt);
+        DateTime lastGiftTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("lastGiftTime", DateTime.MinValue.ToBinary().ToString())));
+        timeSpanDifference = dtNow.Subtract(lastGiftTime);
         Debug.Log("Difference.TotalSeconds : " + timeSpanDifference.TotalHours);
         // The gift is available once more than 239 whole minutes (about 4 hours) have passed since
         // the last one.

@@ -472,9 +472,7 @@ public class Player : MonoBehaviour
     void AlignToGround()
     {
         // Keeps only yaw so collisions and steering never tilt or roll the car.
-        Vector3 euler;
-        Quaternion rotation = transform.rotation;
-        euler = rotation.eulerAngles;
+        Vector3 euler = transform.rotation.eulerAngles;
         euler.x = euler.z = 0;
         transform.rotation = Quaternion.Euler(euler);
     }
@@ -782,9 +780,7 @@ public class Player : MonoBehaviour
 
         score++;
 
-        string scoreText = score + string.Empty;
-
-        inGameScore.text = scoreText;
+        inGameScore.text = score + string.Empty;
 
         // The score pops every 50 points and when it equals the best score.
         if (score % 50 == 0 || score == best)

@@ -211,9 +211,7 @@ public class TelvenoCarSpawner : CarSpawner
 	{
 		if (pickups.Count > 0)
 		{
-			var pickup = pickups.Dequeue().gameObject;
-			var pos = pickupPositions.Dequeue();
-			GameObject clone = Instantiate(pickup, pos, Quaternion.identity);
+			Instantiate(pickups.Dequeue().gameObject, pickupPositions.Dequeue(), Quaternion.identity);
 		}
 	}
 
