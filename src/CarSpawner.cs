@@ -14,7 +14,7 @@ public class CarSpawner : MonoBehaviour
 	/// <summary>
 	/// The last entity placed in each lane.
 	/// </summary>
-	protected IRoadEntity[] lastRoadEntityZs = new IRoadEntity[4];
+	protected IRoadEntity[] lastRoadEntities = new IRoadEntity[4];
 	protected int forwardLastLane;
 	protected int backwardLastLane;
 	protected int generatedCarCount;
@@ -90,7 +90,7 @@ public class CarSpawner : MonoBehaviour
 
 	void Register(IRoadEntity entity, int lane)
 	{
-		lastRoadEntityZs[lane] = entity;
+		lastRoadEntities[lane] = entity;
 		generatedCarCount++;
 		if (lane >= 2)
 		{

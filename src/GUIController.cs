@@ -14,7 +14,7 @@ public class GUIController : MonoBehaviour {
     public GameObject fuel;
     public Button pauseButton;
     public GameObject currentPlayer;
-    private Player busScript;
+    private Player playerScript;
     public Text score;
     public Text scoreShadow;
     public Text coin;
@@ -109,7 +109,7 @@ public class GUIController : MonoBehaviour {
         coinColor = coin.color;
         fuelBarsColor = fuelBars.color;
         currentPlayer = Player.GetInstance().gameObject;
-        busScript = currentPlayer.GetComponent<Player>();
+        playerScript = currentPlayer.GetComponent<Player>();
     }
 
     public static GUIController GetInstance() {
@@ -126,16 +126,16 @@ public class GUIController : MonoBehaviour {
     private void UpdateFuel() {
         // Fuel is scaled to a bar count of 0 to 10, assuming fuel runs from 0 to 1; for example
         // fuel 0.14 gives RoundToInt(1.4) = 1 bar.
-        int fuelBarCount = Mathf.RoundToInt(busScript.fuel * 10);
+        int fuelBarCount = Mathf.RoundToInt(playerScript.fuel * 10);
         
         // when the user is waiting for smoots to pass, fuel ad should be disabled
-        if( busScript.speed < 10f || fuelBarCount >= 2 || GameController.gameState != GameState.InGame) {
+        if( playerScript.speed < 10f || fuelBarCount >= 2 || GameController.gameState != GameState.InGame) {
             fuelAdButton.gameObject.SetActive(false);
         }
 
 
         // enable fuel ad
-        else if(fuelBarCount < 2 && !watchedFuelAd && Advertisement.IsReady() && busScript.score > 100) {
+        else if(fuelBarCount < 2 && !watchedFuelAd && Advertisement.IsReady() && playerScript.score > 100) {
             fuelAdButton.gameObject.SetActive(true);
         }
         
@@ -213,7 +213,7 @@ public class GUIController : MonoBehaviour {
         }
 
         #region DOUBLE STATE LERP
-        if (busScript.doubleState) {
+        if (playerScript.doubleState) {
             // PingPong(Time.time * 2, 1) moves between the base colour and coinFlash every half
             // second, and back again.
             coin.color = Color.Lerp(coinColor, coinFlash, Mathf.PingPong(Time.time * 2f, 1f));
@@ -550,7 +550,7 @@ public class GUIController : MonoBehaviour {
             // finished successfully
             case ShowResult.Finished: {
                     Debug.Log("Fuel Ad Finished. Rewarding player...");
-                    busScript.earnedFuelFromAd = true;
+                    playerScript.earnedFuelFromAd = true;
                     // Only a finished ad starts the resume countdown, so after a skip or failure
                     // the game stays paused until the player presses pause.
                     PauseButtonClicked();
@@ -611,11 +611,11 @@ public class GUIController : MonoBehaviour {
     /// </summary>
     void IncreaseCoin() {
         if(coinBeforeReward < Player.GetInstance().coin) {
-            int financePerSecond = Player.GetInstance().coin - coinBeforeReward;
-            // if financePerSecond is lower then 0.2f distance then gift then don't play sound
+            int coinsLeft = Player.GetInstance().coin - coinBeforeReward;
+            // if coinsLeft is lower then 0.2f distance then gift then don't play sound
             // this is for welcome gift, because when too much coin value increases, coin SFX volume
             // becomes too loud and unnatural
-            if(financePerSecond < giftedCoinAmount - 5) {
+            if(coinsLeft < giftedCoinAmount - 5) {
                 GetComponent<AudioSource>().PlayOneShot(coinSound);
             }
             // Integer division: a gift under 25 would step by 0 and never finish. The last step

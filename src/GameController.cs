@@ -19,7 +19,7 @@ public class GameController : MonoBehaviour {
     public static GameMode gameMode;
     public static bool isFirstGame = true;
 
-    private Transform busTransform;
+    private Transform playerTransform;
     public Animator logoAnimator;
 
     private static GameController instance;
@@ -43,7 +43,7 @@ public class GameController : MonoBehaviour {
 
     void Start() {
         best = PlayerPrefs.GetInt("best", 0);
-        busTransform = Player.GetInstance().transform;
+        playerTransform = Player.GetInstance().transform;
         // Only the first game waits for a tap. Later loads skip the logo and start at once.
         if (isFirstGame == false) {
             logoAnimator.gameObject.SetActive(false);
@@ -90,11 +90,11 @@ public class GameController : MonoBehaviour {
     }
 
     public void UpdateHighScore() {
-        int busScore = busTransform.GetComponent<Player>().score;
+        int playerScore = playerTransform.GetComponent<Player>().score;
         // Only a strictly higher score is saved and reported to the leaderboard.
-        if (busScore > best) {
-            PlayerPrefs.SetInt("best", busScore);
-            best = busScore;
+        if (playerScore > best) {
+            PlayerPrefs.SetInt("best", playerScore);
+            best = playerScore;
 
             Social.ReportScore(best, "CgkIgIbFzrIdEAIQAQ", null);
         }
@@ -109,12 +109,12 @@ public class GameController : MonoBehaviour {
     }
 
     public void PlayHornSound() {
-        AudioSource asNow = GetComponent<AudioSource>();
+        AudioSource audioSource = GetComponent<AudioSource>();
         // A horn plays only when this source is silent, but the next try is always rescheduled 5
         // to 15 s later, so once started the loop never stops.
-        if(asNow.isPlaying == false) {
-            asNow.volume = 0.3f;
-            asNow.PlayOneShot(hornSounds[UnityEngine.Random.Range(0, hornSounds.Length)]);
+        if(audioSource.isPlaying == false) {
+            audioSource.volume = 0.3f;
+            audioSource.PlayOneShot(hornSounds[UnityEngine.Random.Range(0, hornSounds.Length)]);
         }
 
         Invoke("PlayHornSound", UnityEngine.Random.Range(5f, 15f));

@@ -88,18 +88,18 @@ public class Init : MonoBehaviour
 	{
 		foreach (var carPrefab in carPrefabs)
 		{
-			var wheels = carPrefab.GetComponentsInChildren<BoxCollider>(true);
-			carPrefab.length = wheels[0].size.z;
-			carPrefab.height = wheels[0].size.y * 0.5f + wheels[0].center.y;
-			for (int i = 0; i < wheels.Length; ++i)
+			var colliders = carPrefab.GetComponentsInChildren<BoxCollider>(true);
+			carPrefab.length = colliders[0].size.z;
+			carPrefab.height = colliders[0].size.y * 0.5f + colliders[0].center.y;
+			for (int i = 0; i < colliders.Length; ++i)
 			{
-				if (wheels[i].size.z > carPrefab.length)
+				if (colliders[i].size.z > carPrefab.length)
 				{
-					carPrefab.length = wheels[i].size.z;
+					carPrefab.length = colliders[i].size.z;
 				}
-				if (wheels[i].size.y * 0.5f + wheels[i].center.y > carPrefab.height)
+				if (colliders[i].size.y * 0.5f + colliders[i].center.y > carPrefab.height)
 				{
-					carPrefab.height = wheels[i].size.y * 0.5f + wheels[i].center.y;
+					carPrefab.height = colliders[i].size.y * 0.5f + colliders[i].center.y;
 				}
 			}
 		}

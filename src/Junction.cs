@@ -24,12 +24,12 @@ public class Junction : MonoBehaviour
 		{
 			int randCarCount = Random.Range(0, 3);
 			// Each line starts with a random setback of 0 to 0.9 units.
-			Vector3 spawnZ = carSpots[i].position - Random.Range(0, 10) * carSpots[i].forward * 0.1f;
+			Vector3 spawnPosition = carSpots[i].position - Random.Range(0, 10) * carSpots[i].forward * 0.1f;
 			for (int j = 0; j < randCarCount; ++j)
 			{
-				Car clone = Instantiate(carPrefabs[Random.Range(0, carPrefabs.Count)], spawnZ, carSpots[i].rotation);
+				Car clone = Instantiate(carPrefabs[Random.Range(0, carPrefabs.Count)], spawnPosition, carSpots[i].rotation);
 				// The next car goes behind this one with a 2-unit gap.
-				spawnZ -= (clone.length + 2) * carSpots[i].forward;
+				spawnPosition -= (clone.length + 2) * carSpots[i].forward;
 				clone.GetComponent<CarEffects>().TurnOnBackLights();
 				clone.transform.parent = transform;
 			}

@@ -66,9 +66,9 @@ public class NewGarage : MonoBehaviour
 
     void Awake()
     {
-        // This local hides MonoBehaviour.enabled. It is true only when the settings panel starts
-        // closed, so the panel's button animators run only in that case.
-        bool enabled = false;
+        // True only when the settings panel starts closed, so the panel's button animators run
+        // only in that case.
+        bool animatorsEnabled = false;
 
         buttonAnimators = settingsPanel.GetComponentsInChildren<Animator>();
 
@@ -111,13 +111,13 @@ public class NewGarage : MonoBehaviour
         }
         else
         {
-            enabled = true;
+            animatorsEnabled = true;
             settingsPanel.SetActive(false);
         }
 
         for (int i = 0; i < buttonAnimators.Length; i++)
         {
-            buttonAnimators[i].enabled = enabled;
+            buttonAnimators[i].enabled = animatorsEnabled;
         }
 
         // Mute is stored as "muted" = 1 and applied globally through AudioListener.volume.
@@ -215,10 +215,10 @@ public class NewGarage : MonoBehaviour
         originalPositions = new Vector3[cars.Length];
         float offset = 0;
         // If no car has the saved ID, offset stays 0 and the first car remains centred.
-        string selectedCarName = PlayerPrefs.GetString("selectedCarID", "car1");
+        string savedCarID = PlayerPrefs.GetString("selectedCarID", "car1");
         for (int i = 0; i < cars.Length; i++)
         {
-            if (cars[i].ID == selectedCarName)
+            if (cars[i].ID == savedCarID)
             {
                 offset = cars[i].transform.position.x;
             }

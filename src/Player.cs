@@ -688,28 +688,28 @@ public class Player : MonoBehaviour
             return;
         }
 
-        int touchPhase = 0;
+        int touchIndex = 0;
 
 
 
         if (Input.touchCount > 0)
         {
 
-            if (Input.GetTouch(touchPhase).phase == TouchPhase.Began)
+            if (Input.GetTouch(touchIndex).phase == TouchPhase.Began)
             {
 
-                beginTouchPosition = Input.GetTouch(touchPhase).position;
+                beginTouchPosition = Input.GetTouch(touchIndex).position;
                 touchBeginTime = Time.time;
                 canMove = true;
 
             }
-            else if (Input.GetTouch(touchPhase).phase == TouchPhase.Moved)
+            else if (Input.GetTouch(touchIndex).phase == TouchPhase.Moved)
             {
 
                 if (canMove)
                 {
 
-                    endTouchPosition = Input.GetTouch(touchPhase).position;
+                    endTouchPosition = Input.GetTouch(touchIndex).position;
 
                     Vector2 distance = endTouchPosition - beginTouchPosition;
                     // Swipe is measured along the screen diagonal from top-left to bottom-right; a
@@ -749,7 +749,7 @@ public class Player : MonoBehaviour
                     }
                 }
             }
-            else if (Input.GetTouch(touchPhase).phase == TouchPhase.Ended)
+            else if (Input.GetTouch(touchIndex).phase == TouchPhase.Ended)
             {
 
                 // A touch that already produced a swipe ends without counting as a tap.

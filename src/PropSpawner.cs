@@ -12,7 +12,7 @@ public class PropSpawner : MonoBehaviour
 
 	public bool randomRotation;
 
-	int i;
+	int positionIndex;
 
 	Vector3[] positions;
 
@@ -32,7 +32,7 @@ public class PropSpawner : MonoBehaviour
 	{
 
 		// Each position is tried once; after the last one the spawner does nothing.
-		if (i >= positions.Length)
+		if (positionIndex >= positions.Length)
 		{
 			return;
 		}
@@ -45,11 +45,11 @@ public class PropSpawner : MonoBehaviour
 
 			GameObject propPrefab = propPrefabs [Random.Range (0, propPrefabs.Length)];
 
-			GameObject prop = Instantiate (propPrefab, positions [i], rotation);
+			GameObject prop = Instantiate (propPrefab, positions [positionIndex], rotation);
 
 			prop.transform.parent = transform;
 		}
 
-		i++;
+		positionIndex++;
 	}
 }

@@ -81,11 +81,11 @@ public class TelvenoCarSpawner : CarSpawner
 
 	public void UnregisterRoadEntity(IRoadEntity roadEntity)
 	{
-		for (int i = 0; i < lastRoadEntityZs.Length; ++i)
+		for (int i = 0; i < lastRoadEntities.Length; ++i)
 		{
-			if (ReferenceEquals(lastRoadEntityZs[i], roadEntity))
+			if (ReferenceEquals(lastRoadEntities[i], roadEntity))
 			{
-				lastRoadEntityZs[i] = null;
+				lastRoadEntities[i] = null;
 			}
 		}
 	}
@@ -284,9 +284,9 @@ public class TelvenoCarSpawner : CarSpawner
 
 		// Keeps clear of whatever was last spawned in the target lane, even when it was a
 		// different stream's entity.
-		if (generateLane != forwardLastLane && lastRoadEntityZs[generateLane] != null)
+		if (generateLane != forwardLastLane && lastRoadEntities[generateLane] != null)
 		{
-			carZ = Mathf.Max(carZ, lastRoadEntityZs[generateLane].GetPosition().z + length + 1);
+			carZ = Mathf.Max(carZ, lastRoadEntities[generateLane].GetPosition().z + length + 1);
 		}
 
 		if (isForwardObstacle)
@@ -389,8 +389,8 @@ public class TelvenoCarSpawner : CarSpawner
 			}
 			else
 			{
-				float choose = Random.value < 0.5f ? 1f : playerCarLength + 16f;
-				carZ = backwardLast.GetPosition().z + backwardLast.GetLength() + choose;
+				float sameLaneGap = Random.value < 0.5f ? 1f : playerCarLength + 16f;
+				carZ = backwardLast.GetPosition().z + backwardLast.GetLength() + sameLaneGap;
 			}
 		}
 
@@ -426,15 +426,15 @@ public class TelvenoCarSpawner : CarSpawner
 		if (selectedPickupPrefab)
 		{
 			float t = (carZ - playerTransform.position.z - 45) / (playerSpeed + speed);
-			float pickupZ1 = carZ - t * speed + carPrefab.length;
-			Vector3 targetPosition = new Vector3(-4.5f + (generateLane) * 3f, selectedPickupPrefab.transform.position.y, pickupZ1);
+			float pickupZ = carZ - t * speed + carPrefab.length;
+			Vector3 targetPosition = new Vector3(-4.5f + (generateLane) * 3f, selectedPickupPrefab.transform.position.y, pickupZ);
 
 			int pickupCount = Random.Range(selectedPickupPrefab.minCount, selectedPickupPrefab.maxCount);
 			for (int i = 0; i < pickupCount; ++i)
 			{
 				pickups.Enqueue(selectedPickupPrefab);
 				pickupPositions.Enqueue(targetPosition);
-				lastPickupZs[generateLane] = pickupZ1 + selectedPickupPrefab.backwardPostSpacing;
+				lastPickupZs[generateLane] = pickupZ + selectedPickupPrefab.backwardPostSpacing;
 
 				if (selectedPickupPrefab.spawnOnMultipleLanes)
 				{
@@ -450,8 +450,8 @@ public class TelvenoCarSpawner : CarSpawner
 					lastPickupZs[nextLane] = nextLaneTargetPosition.z + selectedPickupPrefab.backwardPostSpacing;
 				}
 
-				pickupZ1 += 2.5f;
-				targetPosition.z = pickupZ1;
+				pickupZ += 2.5f;
+				targetPosition.z = pickupZ;
 			}
 		}
 	}
